@@ -1,0 +1,11 @@
+namespace aelink.Connection
+{
+  /// <summary>
+  /// Protocol kinds for the terminal link.
+  /// </summary>
+  public enum TermProtcol
+  {
+    Aelink,
+    Ce,
+  }
+}

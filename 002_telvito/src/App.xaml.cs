@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace telvito
+{
+    /// <summary>
+    /// Logique d'interaction pour App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

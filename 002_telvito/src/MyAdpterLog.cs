@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace telvito
+{
+    public class MyAdpterLog : aelink.Connection.AdpterLog
+    {
+        public static string LogSaveFilePath
+        {
+            get {
+                string path;
+                path = Global.AppParameterPath;
+                // Creates the folder on first use so that the trace database can be opened there.
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+                path += @"\log.aetrs2";
+                return path; }
+        }
+        aelink.AETrace.AETraceDB db;
+        public MyAdpterLog()
+        {
+            string fName = LogSaveFilePath;
+            db = new aelink.AETrace.AETraceDB(fName);
+        }
+        ~MyAdpterLog()
+        {
+            // Runs only at finalization, so it is not certain to happen before the process exits.
+            db.DBOptimisation();
+        }
+        public event InsPacketEvent InsPacket;
+        bool recCommand;
+        public override void ExitPacket(byte[] snd, byte[] rcv, Exception error, aelink.Connection.PacketAttributes att)
+        {
+            string rTmp2 = ChgBin2String(snd);
+            string rTmp3;
+            if (error != null)
+            {
+                rTmp3 = error.Message;
+                // For a failed packet the received bytes are shown in brackets after the error
+                // message.
+                if (rTmp3 != null)
+                {
+                    rTmp3 += "[" + ChgBin2String(rcv) + "]";
+                }
+            }
+            else
+            {
+                rTmp3 = ChgBin2String(rcv);
+                //引数１バイト目
+                if (rcv[2] != 0x00)
+                {
+                    rTmp3 += ":";
+                    //Bit0
+                    if ((rcv[2] & 0x01) == 0x01)
+                    {
+                        rTmp3 += " [Running]";
+                    }
+                    //Bit1
+                    if ((rcv[2] & 0x02) == 0x02)
+                    {
+                        rTmp3 += " [No command execution(AE only)]";
+                    }
+                    //Bit2
+                    if ((rcv[2] & 0x04) == 0x04)
+                    {
+                        rTmp3 += " [In alarm]";
+                    }
+                    //Bit3
+                    if ((rcv[2] & 0x08) == 0x08)
+                    {
+                        rTmp3 += " [Data read request]";
+                    }
+                    //Bit4
+                    if ((rcv[2] & 0x10) == 0x10)
+                    {
+                        rTmp3 += " [Reclaim command]";
+                    }
+                    //Bit5
+                    if ((rcv[2] & 0x20) == 0x20)
+                    {
+                        rTmp3 += " [Command error]";
+                    }
+                    //Bit6
+                    if ((rcv[2] & 0x40) == 0x40)
+                    {
+                        rTmp3 += " [Abnormal]";
+                    }
+                    //Bit7
+                    if ((rcv[2] & 0x80) == 0x80)
+                    {
+                        rTmp3 += " [Communication error]";
+                    }
+                }
+            }
+            if (InsPacket != null)
+            {
+                InsPacket(rTmp2, rTmp3,att);
+            }
+            // The database is given the raw bytes and an empty string when there was no error.
+            db.InsPacket(snd, rcv, error != null ? error.Message : "");
+        }
+        protected string ChgBin2String(byte[] bin)
+        {
+            string rT = "";
+            if (bin == null)
+            {
+                return rT;
+            }
+            foreach (byte b in bin)
+            {
+                string t;
+                // Two upper-case hex digits per byte, each followed by a space: { 0x0A, 0xFF }
+                // gives "0A FF ".
+                t = Convert.ToString(b, 16);
+                t = t.ToUpper();
+                if (t.Length == 1)
+                {
+                    t = "0" + t;
+                }
+                rT += t + " ";
+            }
+            return rT;
+        }
+
+        public void RecStart() { recCommand = true; }
+        public void RecEnd() { recCommand = false; }
+
+        public bool IsRec { get { return recCommand; } }
+    }
+}
