@@ -1,0 +1,22 @@
+using aelink.Connection;
+using Xunit;
+
+namespace tests
+{
+    public class FramingTests
+    {
+        [Fact]
+        public void AelinkPacketCarriesLengthAndSum()
+        {
+            var cm = new CommunicationManager(new NullAdpterLog());
+            Assert.Equal(new byte[] { 0x04, 0x01, 0x02, 0x07 }, cm.MakePacketAelink(new byte[] { 0x01, 0x02 }));
+        }
+
+        [Fact]
+        public void CePacketStartsWithStxAndSumsFromLength()
+        {
+            var cm = new CommunicationManager(new NullAdpterLog());
+            Assert.Equal(new byte[] { 0x02, 0x04, 0x01, 0x02, 0x07 }, cm.MakePacketCE(new byte[] { 0x01, 0x02 }));
+        }
+    }
+}
