@@ -5,6 +5,12 @@ using System.Windows.Controls;
 
 namespace telvito
 {
+    /// <summary>
+    /// One logged packet: the sent bytes, the received bytes (or the error) and the status bits
+    /// named, as hex text.
+    /// </summary>
+    public delegate void InsPacketEvent(string snd, string rcv, aelink.Connection.PacketAttributes att);
+
     public class MyAdpterLog : aelink.Connection.AdpterLog
     {
         public static string LogSaveFilePath
