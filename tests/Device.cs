@@ -6,7 +6,7 @@ namespace tests
 {
     /// <summary>
     /// Runs stubs/aelink_device.py for a test class and stops it afterwards; Ready is the line it
-    /// prints once it serves.
+    /// prints once it serves (its UDP port or its COMn link in the working folder).
     /// </summary>
     public class Device : IDisposable
     {
@@ -43,6 +43,9 @@ namespace tests
             process.Kill();
             process.WaitForExit(5000);
             process.Dispose();
+            // killed, the stand-in leaves its COMn link behind
+            if (Ready.StartsWith("COM"))
+                File.Delete(Ready);
         }
     }
 

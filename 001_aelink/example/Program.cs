@@ -17,7 +17,8 @@ namespace example
     }
 
     /// <summary>
-    /// example ADAPTER SETTING SCRIPT: sets up the adapter, opens it, runs the script file and closes.
+    /// example ADAPTER SETTING SCRIPT: lists the ports, sets up the adapter, opens it, runs the script
+    /// file and closes.
     /// </summary>
     class Program
     {
@@ -27,6 +28,12 @@ namespace example
             {
                 Console.Error.WriteLine("usage: example.exe ADAPTER SETTING SCRIPT");
                 return 2;
+            }
+
+            foreach (var port in CommunicationManager.GetPorts())
+            {
+                Console.WriteLine("{0}  {1}  {2}", port.Name, port.Message,
+                    port.SettingList == null ? "" : string.Join(" | ", port.SettingList));
             }
 
             var cm = new CommunicationManager(new NullAdpterLog());
