@@ -52,7 +52,8 @@ namespace aetrace
 		{
 			get
 			{
-				return $"{Data[0]},{Data[1]},{Data[2]},'{Global.ChgBin2String(Data, 3)}'";
+				// Trimmed as the library's trace log writes it, which TracePaket's exports count on.
+				return $"{Data[0]},{Data[1]},{Data[2]},'{Global.ChgBin2String(Data, 3).Trim()}'";
 			}
 		}
 	}

@@ -104,6 +104,12 @@ namespace aetrace
             }
         }
 
+        // 読込中のスタックファイルを閉じて、すぐにスキャンさせる
+        private void ButtonForcedScan_Click(object sender, RoutedEventArgs e)
+        {
+            Getter.ForcedScan();
+        }
+
         private void UpdateUIElement(FrameworkElement fe, DependencyProperty dp)
         {
             BindingExpression e = fe.GetBindingExpression(dp);

@@ -69,6 +69,7 @@ namespace aetrace
 		{
 			OneCommand("CREATE TABLE address(address INTGER,name VARCHAR(256), PRIMARY KEY (address));");
 			RefreshAddressTable();
+			LoadAddressTable();
 		}
 
 		public void RefreshAddressTableHelper(string name, ref HashSet<int> lst)
@@ -122,6 +123,21 @@ namespace aetrace
 
 
 
+		// トレースデータベースを別のファイルへ書き出す
+		public void Save(string path)
+		{
+			// 開いているファイルには変更がすでに書き込まれている
+			if (string.Equals(System.IO.Path.GetFullPath(path), System.IO.Path.GetFullPath(Path), StringComparison.OrdinalIgnoreCase))
+			{
+				return;
+			}
+			using (SQLiteConnection dest = new SQLiteConnection("Data Source=" + path))
+			{
+				dest.Open();
+				Connection.BackupDatabase(dest, "main", "main", -1, null, 0);
+			}
+		}
+
 		internal int GetAllRowCount()
 		{
 			int retVal=0;
@@ -154,6 +170,7 @@ namespace aetrace
 				var dr = cmd.ExecuteReader();
 				dr.Read();
 				re = dr.IsDBNull(0) ? 0 : dr.GetInt32(0);
+				dr.Close();
 			}
 			return re;
 		}

@@ -107,7 +107,8 @@ namespace aetrace
                 next = this.getTargetPaketSize(idx, p1.Size);
                 if (next < 4) { ++idx; continue; }
                 if (next > 64) { ++idx; continue; }
-                if (next >= size)
+                // A reply that ends exactly at the buffered bytes is complete.
+                if (next > size)
                 {
                     Copy2Next(size, idx);
                     return;

@@ -52,7 +52,7 @@ namespace aetrace
 			switch (term_idx)
 			{
 				case 0: // 一致
-					// For example, this gives "(address == 5)". SQLite accepts == as equality.
+					// For example, this gives "(send_axis == 5)". SQLite accepts == as equality.
 					return $"({TargetColumn} == {address})";
 				case 1: // 不一致
 					return $"({TargetColumn} != {address})";

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace aetrace
 {
@@ -22,7 +23,7 @@ namespace aetrace
 			{
 				new TraceAddressSearchItem(
 					aetrace.Properties.Resources.SearchTargetMasterSlave, // 対象
-					"address",
+					"send_axis",
 					aetrace.Properties.Resources.SerachTargetMember)
 			}.ToList().AsReadOnly();
 
@@ -36,11 +37,15 @@ namespace aetrace
 			set
 			{
 				_db = value;
+				// The view makes its rows before it has a DB.
+				if (null == _db) return;
 				// Each search target reloads its selection list from the new DB.
 				foreach(var ww in searchTargetItems)
 				{
 					ww.Update(_db);
 				}
+				// The selection list raises no change notice, so the list box reads it again.
+				BindingOperations.GetBindingExpression(ddlSelectionVal1, ItemsControl.ItemsSourceProperty)?.UpdateTarget();
 			}
 		}
 
@@ -59,7 +64,8 @@ namespace aetrace
 		// 再検索
 		private void ReSearchDDL_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			OnUpdate();
+			// The lists select their first entry while the row is built, before OnUpdate is set.
+			OnUpdate?.Invoke();
 		}
 
 		// 再検索
@@ -70,8 +76,8 @@ namespace aetrace
 
 		public string GetWhere()
 		{
-			// A selection that is not an int gives null, which adds no condition.
-			int? v1 = ddlSelectionVal1.SelectedValue as int?;
+			// A slave's Address is a byte; no selection gives null, which adds no condition.
+			int? v1 = ddlSelectionVal1.SelectedValue as byte?;
 			var selection = this.ddl_ColumnSelection.SelectedItem as TraceAddressSearchItem;
 			return selection.GetWhere(this.ddl_termsSelection.SelectedIndex, v1);
 		}

@@ -15,18 +15,18 @@ namespace aetrace
 
         #region クラス内静的メンバ
 
-        public static readonly System.Windows.Input.ICommand FileOpenCommand = null;
-        public static readonly System.Windows.Input.ICommand FileSaveCommand = null;
-        public static readonly System.Windows.Input.ICommand FileSaveAsCommand = null;
-        public static readonly System.Windows.Input.ICommand FileExportCommand = null;
-        public static readonly System.Windows.Input.ICommand ExitCommand = null;
+        public static readonly System.Windows.Input.ICommand FileOpenCommand = new System.Windows.Input.RoutedCommand();
+        public static readonly System.Windows.Input.ICommand FileSaveCommand = new System.Windows.Input.RoutedCommand();
+        public static readonly System.Windows.Input.ICommand FileSaveAsCommand = new System.Windows.Input.RoutedCommand();
+        public static readonly System.Windows.Input.ICommand FileExportCommand = new System.Windows.Input.RoutedCommand();
+        public static readonly System.Windows.Input.ICommand ExitCommand = new System.Windows.Input.RoutedCommand();
 
-        public static readonly System.Windows.Input.ICommand CopyToXlsxCommand = null;
-        public static readonly System.Windows.Input.ICommand CopyToAetarmCommand = null;
-        public static readonly System.Windows.Input.ICommand CopyToCLanguageCommand = null;
-        public static readonly System.Windows.Input.ICommand SendReceiveExchangeCommand = null;
+        public static readonly System.Windows.Input.ICommand CopyToXlsxCommand = new System.Windows.Input.RoutedCommand();
+        public static readonly System.Windows.Input.ICommand CopyToAetarmCommand = new System.Windows.Input.RoutedCommand();
+        public static readonly System.Windows.Input.ICommand CopyToCLanguageCommand = new System.Windows.Input.RoutedCommand();
+        public static readonly System.Windows.Input.ICommand SendReceiveExchangeCommand = new System.Windows.Input.RoutedCommand();
 
-        public static readonly System.Windows.Input.ICommand AbortCommand = null;
+        public static readonly System.Windows.Input.ICommand AbortCommand = new System.Windows.Input.RoutedCommand();
         #endregion
 
         public TraceView()
@@ -55,7 +55,7 @@ namespace aetrace
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
 
             dlg.DefaultExt = "*.aetrs"; // Required file extension 
-            dlg.Filter = "AE-LINKトレースファイル|*.aetrs"; // Optional file extensions
+            dlg.Filter = "AE-LINKトレースファイル|*.aetrs;*.aetrs2"; // Optional file extensions
 
             // Show open file dialog box
             if (dlg.ShowDialog() == true)

@@ -355,6 +355,15 @@ namespace aetrace.Properties {
         }
         
         /// <summary>
+        ///   対象に類似したローカライズされた文字列を検索します。
+        /// </summary>
+        public static string SearchTargetMasterSlave {
+            get {
+                return ResourceManager.GetString("SearchTargetMasterSlave", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   シリアルポートを選択してください。に類似したローカライズされた文字列を検索します。
         /// </summary>
         public static string SelectCommPort {
@@ -531,6 +540,15 @@ namespace aetrace.Properties {
         public static string SerachItemSLength {
             get {
                 return ResourceManager.GetString("SerachItemSLength", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Addressに類似したローカライズされた文字列を検索します。
+        /// </summary>
+        public static string SerachTargetMember {
+            get {
+                return ResourceManager.GetString("SerachTargetMember", resourceCulture);
             }
         }
         
