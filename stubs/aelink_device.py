@@ -7,7 +7,7 @@ echoed as data); command 4 is answered with the device's name in ASCII. Other ad
 
   aelink_device.py udp PORT ADDRESS...       UDP on 127.0.0.1 in IPAdpter's frame (PORT 0: any free port)
   aelink_device.py COMn MODE ADDRESS...      a pseudo terminal, linked as COMn in the working folder,
-                                             in MODE: aelink, ce, loopback or pi (see serve_pty)
+                                             in MODE: aelink, ce, loopback or pi (see take)
 
 It prints one line once it is ready (the UDP port or the link) and runs until it is stopped.
 """
