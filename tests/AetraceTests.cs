@@ -52,6 +52,37 @@ namespace tests
             }
         }
 
+        // Runs the scan to its end (the dump file closed) and reads the trace rows back.
+        static System.Collections.Generic.List<TracePaket> Scan(Scanning scanning)
+        {
+            scanning.Start();
+            for (int i = 0; i < 100 && (scanning.streamWriter == null || scanning.streamWriter.BaseStream != null); i++)
+            {
+                Thread.Sleep(100);
+            }
+            return scanning.DB.EachReader("select * from trace;").ToList();
+        }
+
+        [Fact]
+        public void ScanningKeepsLongRecordsAndUnansweredCommands()
+        {
+            var scanning = new Scanning { DumpFolder = dir, DB = new MyDb(Path.Combine(dir, "scan.aetrs")) };
+            byte[] ten = Enumerable.Range(0, 10).SelectMany(n => Pk(0x01, 0x05, (byte)n).Concat(Pk(0x01, 0x00, (byte)n))).ToArray();
+            byte[] rest = Pk(0x09, 0x05, 0x00).Concat(ten.Take(20)).ToArray();
+            // The command to address 9 is never answered and shares its record with the start of the next exchange.
+            WriteStack(scanning.GetTempFilePath(0), ("2026/01/02 10:00:00.0001", ten),
+                                                    ("2026/01/02 10:00:00.0002", rest.Take(8).ToArray()),
+                                                    ("2026/01/02 10:00:00.0003", rest.Skip(8).ToArray()));
+
+            var rows = Scan(scanning);
+            File.Delete(dir + @"\dump.txt");
+            Assert.Equal(13, rows.Count);
+            Assert.Equal(Enumerable.Range(0, 10).Select(n => n.ToString("X2") + " 0"), rows.Take(10).Select(r => r.SndData.Substring(0, 2) + " " + r.RcvStatus));
+            Assert.Equal(new[] { 0, 0, 5, 9 }, new int[] { rows[10].SndPaketLength, rows[10].SndAddress, rows[10].RcvPaketLength, rows[10].RcvAddress });
+            Assert.Equal(new[] { "0001", "0002", "0003", "0003" }, rows.Skip(9).Select(r => r.DateTime.Substring(20)));
+            Assert.Equal(new[] { "00", "01" }, rows.Skip(11).Select(r => r.SndData.Substring(0, 2)));
+        }
+
         [Fact]
         public void ScanningTurnsADumpFolderIntoTraceRowsAndDumpText()
         {
@@ -64,13 +95,7 @@ namespace tests
                                                     ("2026/01/02 10:00:00.0002", line.Skip(3).Take(10).ToArray()));
             WriteStack(scanning.GetTempFilePath(1), ("2026/01/02 10:00:01.0003", line.Skip(13).ToArray()));
 
-            scanning.Start();
-            for (int i = 0; i < 100 && (scanning.streamWriter == null || scanning.streamWriter.BaseStream != null); i++)
-            {
-                Thread.Sleep(100);
-            }
-
-            var rows = db.EachReader("select * from trace;").ToList();
+            var rows = Scan(scanning);
             Assert.Equal(new[] { 1, 2 }, rows.Select(r => r.No));
             Assert.Equal("2026-01-02 10:00:00.0002", rows[0].DateTime);
             Assert.Equal("2026-01-02 10:00:01.0003", rows[1].DateTime);

@@ -71,13 +71,14 @@ namespace aetrace
 		{
 			get
 			{
-				return $"'{DateTime.ToString("yyyy-MM-dd HH:mm:ss.ffff")}',{Command.SqlText},{Response.SqlText},0";
+				// A missing packet is written as the library's trace log writes one: 0,0,0,''.
+				return $"'{DateTime.ToString("yyyy-MM-dd HH:mm:ss.ffff")}',{Command?.SqlText ?? "0,0,0,''"},{Response?.SqlText ?? "0,0,0,''"},0";
 			}
 		}
 
 		public override string ToString()
 		{
-			return $"{DateTime.ToString("yyyy-MM-dd HH:mm:ss.ffff")}, [S] {Global.ChgBin2String(Command.Data)} , [R] {Global.ChgBin2String(Response.Data)}";
+			return $"{DateTime.ToString("yyyy-MM-dd HH:mm:ss.ffff")}, [S] {Global.ChgBin2String(Command?.Data)} , [R] {Global.ChgBin2String(Response?.Data)}";
 		}
 	}
 }

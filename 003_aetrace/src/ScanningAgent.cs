@@ -80,19 +80,19 @@ namespace aetrace
                 if (idx >= size)
                 {
                     // With idx equal to size, nothing is carried and ExtraSize becomes 0.
-                    Copy2Next(size, size);
+                    Copy2Next(size, size, now);
                     return;
                 }
                 // 次のデータの位置を求める。
                 int next = this.getTargetPaketSize(idx, 0);
                 // 4=3+1
-                if (next < 4) { ++idx; continue; }
-                if (next > 64) { ++idx; continue; }
+                if (next - idx < 4) { ++idx; continue; }
+                if (next - idx > 64) { ++idx; continue; }
                 // The packet runs past the buffered bytes, so keep everything from idx for the
                 // next call.
                 if (next >= size)
                 {
-                    Copy2Next(size, idx);
+                    Copy2Next(size, idx, now);
                     return;
                 }
 
@@ -101,16 +101,16 @@ namespace aetrace
 
                 if (idx + p1.Size >= size)
                 {
-                    Copy2Next(size, idx);
+                    Copy2Next(size, idx, now);
                     return;
                 }
                 next = this.getTargetPaketSize(idx, p1.Size);
-                if (next < 4) { ++idx; continue; }
-                if (next > 64) { ++idx; continue; }
+                if (next - idx - p1.Size < 4) { ++idx; continue; }
+                if (next - idx - p1.Size > 64) { ++idx; continue; }
                 // A reply that ends exactly at the buffered bytes is complete.
                 if (next > size)
                 {
-                    Copy2Next(size, idx);
+                    Copy2Next(size, idx, now);
                     return;
                 }
 
@@ -144,8 +144,10 @@ namespace aetrace
             }
         }
 
-        private void Copy2Next(int size, int idx)
+        private void Copy2Next(int size, int idx, DateTime time)
         {
+            // Carried bytes that start in this call's data came from this call's record.
+            if (idx >= ExtraSize) { ExtraTime = time; }
             int loop = 0;
             for (int i = idx; i < size; i++)
             {
