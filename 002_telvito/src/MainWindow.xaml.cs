@@ -72,6 +72,7 @@ namespace telvito
         private void Window_Closed(object sender, EventArgs e)
         {
             shippingTest.Sipping.Save(SippingFilePath);
+            Properties.Settings.Default.Save();
         }
 
         /// <summary>
@@ -140,6 +141,7 @@ namespace telvito
             }
             catch (Exception ex)
             {
+                scriptThread.Stream.Flash();
                 ShowError(Properties.Resources.ScriptError, ex.Message);
             }
         }

@@ -140,15 +140,6 @@ namespace telvito.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Panel.
-        /// </summary>
-        public static string Panel {
-            get {
-                return ResourceManager.GetString("Panel", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Could not load the panel.
         /// </summary>
         public static string PanelError {
