@@ -17,5 +17,17 @@ namespace tests
             Assert.Equal(4, list[1].Line);
             Assert.Equal("3 : Invalid command.", es.Error.ToString().Trim());
         }
+
+        [Fact]
+        public void BlocksMayFollowACommaAndASpaceAndKeywordsTakeAnyCase()
+        {
+            var es = new CollectStream();
+            var send = (CommandSend)CommandParser.LineParser(es, "send 1, b2(258), &h0A, 5");
+            Assert.Equal(new byte[] { 1, 2, 1, 0x0A, 5 }, send.ByteStreem);
+
+            var list = CommandParser.LineParsers(es, "Open\nLOCK\nUnLock\nPause\nGoStart\nCLOSE");
+            Assert.DoesNotContain(null, list);
+            Assert.Equal("", es.Error.ToString());
+        }
     }
 }

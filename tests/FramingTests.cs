@@ -13,6 +13,17 @@ namespace tests
         }
 
         [Fact]
+        public void SendOnTheNullAdapterLeavesTheReplyEmpty()
+        {
+            var cm = new CommunicationManager(new NullAdpterLog());
+            byte[] recv = null;
+            var att = new PacketAttributes("test");
+            cm.Send(new byte[] { 0x01, 0x05 }, ref recv, att);
+            Assert.Null(recv);
+            Assert.Equal("", att.RecvByteCodeString);
+        }
+
+        [Fact]
         public void CePacketStartsWithStxAndSumsFromLength()
         {
             var cm = new CommunicationManager(new NullAdpterLog());

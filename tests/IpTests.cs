@@ -1,5 +1,6 @@
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using aelink;
 using aelink.AEScript;
@@ -84,6 +85,24 @@ namespace tests
             cm.Close();
 
             Assert.Equal(new[] { "06 01 00 34 12 4D ", "04 01 00 05 ", "05 01 00 08 0E " }, recv);
+        }
+
+        [Fact]
+        public void SendsFromTwoThreadsEachGetTheirOwnReply()
+        {
+            cm.Open();
+            int wrong = 0;
+            var threads = new[] { 1, 2 }.Select(n => new Thread(() =>
+            {
+                for (int i = 0; i < 20; i++)
+                    if (new SimpleCom(cm).SendValue(1, 5, 2, n * 1000 + i) != n * 1000 + i)
+                        Interlocked.Increment(ref wrong);
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            cm.Close();
+
+            Assert.Equal(0, wrong);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using aelink.AEScript;
 using aelink.Connection;
 using Xunit;
@@ -57,6 +58,25 @@ namespace tests
             Assert.Equal("[S]:" + sent, lines[0]);
             Assert.Equal("[R]:" + received, lines[1]);
             Assert.EndsWith("41 45 4C 49 4E 4B 2D 44 45 56 49 43 45 A3 ", lines[3]);
+        }
+
+        [Theory]
+        [InlineData("COM85 aelink 1", "38400")]
+        [InlineData("COM86 pi 1", "PI")]
+        public async Task EverySendToADeviceThatIsGoneFails(string device, string setting)
+        {
+            var gone = new Device(device);
+            cm.Setup(gone.Ready, setting);
+            cm.Open();
+            gone.Dispose();
+
+            for (int i = 0; i < 2; i++)
+            {
+                var send = Task.Run(() => { byte[] recv = null; cm.Send(new byte[] { 1, 5 }, ref recv, new PacketAttributes("test")); });
+                Assert.Same(send, await Task.WhenAny(send, Task.Delay(5000)));
+                Assert.True(send.IsFaulted);
+            }
+            cm.Close();
         }
 
         [Fact]

@@ -4,14 +4,15 @@ using aelink.Connection;
 namespace aelink.AEScript
 {
     /// <summary>
-    /// Script command "close". It closes the link and reports failure as false instead of throwing.
+    /// Script command "close". It closes the link; a failure is written to the stream as an error
+    /// and reported as false instead of throwing.
     /// </summary>
     class CommandClose : CommandElement
     {
         public CommandClose(ExecStream es, string cmd)
             : base(es, cmd)
         {
-            if (cmd != Command)
+            if (string.Compare(cmd, Command, true) != 0)
                 throw new Exception(Properties.Resource.ParserError2);
         }
 
@@ -23,8 +24,9 @@ namespace aelink.AEScript
             {
                 cm.Close();
             }
-            catch
+            catch (Exception e)
             {
+                execStream.ErrorWriteLine(e.Message);
                 return false;
             }
             return true;

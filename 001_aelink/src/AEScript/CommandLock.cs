@@ -13,7 +13,7 @@ namespace aelink.AEScript
         public CommandLock(ExecStream es, string cmd)
             : base(es, cmd)
         {
-            if (cmd != Command)
+            if (string.Compare(cmd, Command, true) != 0)
                 throw new Exception(Properties.Resource.ParserError2);
         }
 

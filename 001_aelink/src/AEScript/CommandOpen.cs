@@ -4,14 +4,15 @@ using aelink.Connection;
 namespace aelink.AEScript
 {
     /// <summary>
-    /// Script command "open". It opens the link, and any exception becomes a false result.
+    /// Script command "open". It opens the link; a failure is written to the stream as an error
+    /// and becomes a false result.
     /// </summary>
     class CommandOpen : CommandElement
     {
         public CommandOpen(ExecStream es, string cmd)
             : base(es, cmd)
         {
-            if (cmd != Command)
+            if (string.Compare(cmd, Command, true) != 0)
                 throw new Exception(Properties.Resource.ParserError2);
         }
 
@@ -23,8 +24,9 @@ namespace aelink.AEScript
             {
                 cm.Open();
             }
-            catch
+            catch (Exception e)
             {
+                execStream.ErrorWriteLine(e.Message);
                 return false;
             }
             return true;

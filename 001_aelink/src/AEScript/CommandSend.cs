@@ -25,7 +25,7 @@ namespace aelink.AEScript
             List<byte> blist = new List<byte>();
             foreach (string z in blks)
             {
-                string blk = z.ToLower();
+                string blk = z.Trim().ToLower();
                 if (blk.Length == 0)
                     continue;
                 // A single character is always treated as a decimal, so "b" alone or "&" alone is
@@ -144,9 +144,9 @@ namespace aelink.AEScript
             // keep their two's complement low bytes.
             if (size == Int32.MaxValue)
             {
-                int a = Math.Abs(d);
+                long a = Math.Abs((long)d);
                 int s = 0;
-                if (a < Int32.MaxValue)
+                if (a <= (long)Int32.MaxValue + 1)
                     s = 4;
                 if (a < 8388607)
                     s = 3;

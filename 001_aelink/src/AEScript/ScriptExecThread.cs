@@ -176,9 +176,10 @@ namespace aelink.AEScript
     public void Exit()
     {
       // Setting pauseHandle frees a paused worker so it can notice exitScript and leave the loop.
+      // The worker resets startHandle itself once it has left the loop, so IsExec stays true
+      // until then and Restart waits for it.
       exitScript = true;
       pauseHandle.Set();
-      startHandle.Reset();
     }
 
 

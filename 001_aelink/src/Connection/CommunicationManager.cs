@@ -324,13 +324,12 @@ namespace aelink.Connection
             if (att != null)
             {
                 att.RecvByteCode = recv;
-                if (recv != null)
+                if (exc == null)
                 {
                     att.RecvByteCodeString = Global.ChgBin2String(recv);
                 }
                 else
                 {
-                    // recv is null only when the adapter threw here, so exc is set.
                     att.RecvByteCodeString = exc.Message;
                 }
             }

@@ -44,13 +44,13 @@ namespace aelink.Connection
 
         public override void Close()
         {
+            lockEvent.WaitOne();
             if (Udp != null)
             {
-                lockEvent.WaitOne();
                 Udp.Close();
                 Udp = null;
-                lockEvent.Set();
             }
+            lockEvent.Set();
         }
 
 
@@ -72,82 +72,90 @@ namespace aelink.Connection
                 throw new System.Exception(Resource.ExceptionMsg0);
             }
 
-            lockEvent.Set();
-            ushort tmp;
-            byte[] rbuf;
-            ushort rsts;
-
-            // force recv clear
-            Udp.Client.ReceiveTimeout = 1;
-            // Drains replies left over from earlier exchanges using a 1 ms timeout, so the next
-            // Receive matches this request.
-            while (Udp.Available != 0)
+            // The lock is held through the whole exchange, so two senders or a Close cannot
+            // share the send buffer, the sequence number or the socket.
+            try
             {
-                IPEndPoint tmpp = null;
+                ushort tmp;
+                byte[] rbuf;
+                ushort rsts;
+
+                // force recv clear
+                Udp.Client.ReceiveTimeout = 1;
+                // Drains replies left over from earlier exchanges using a 1 ms timeout, so the next
+                // Receive matches this request.
+                while (Udp.Available != 0)
+                {
+                    IPEndPoint tmpp = null;
+
+                    try
+                    {
+                        Udp.Receive(ref tmpp);
+                    }
+                    catch
+                    {
+                        break;
+                    }
+
+                }
+                Udp.Client.ReceiveTimeout = ethTimeout;
+
+                send_data[0] = (byte)'E';           // ether mark
+                send_data[1] = (byte)'2';           // ether mark
+                send_data[2] = (byte)'A';           // Aelink code
+                send_data[3] = (byte)'C';
+
+                tmp = send_id;
+                send_data[14] = (byte)(tmp >> 0);
+                send_data[15] = (byte)(tmp >> 8);
+                send_id++;
+
+                // data copy aelinkpacket
+                Buffer.BlockCopy(send, 0, send_data, 16, send.Length);
 
                 try
                 {
-                    Udp.Receive(ref tmpp);
+                    Udp.Send(send_data, send_data.Length, m_ipEndPoint);
+                    IPEndPoint remote = null;
+                    rbuf = Udp.Receive(ref remote);
                 }
-                catch
+                catch (Exception er)
                 {
-                    break;
+                    throw new System.Exception(Resource.ExceptionMsgEth, er);
+                }
+                if (rbuf == null || rbuf.Length < 17)
+                {
+                    throw new System.Exception(Resource.ExceptionMsgRecv);
                 }
 
+                // Result size
+                rsts = rbuf[9];
+                rsts <<= 8;
+                rsts |= (ushort)rbuf[8];
+
+                if ((0x1 & rsts) != 0)
+                {
+                    // not success
+                    throw new System.Exception(Resource.ExceptionMsg2 + "[0x" + String.Format("{0:X4}", rsts) + "]");
+                }
+
+                // fetch 
+                if (rbuf[16] < 2 || 16 + (int)rbuf[16] > rbuf.Length)
+                {
+                    throw new System.Exception(Resource.ExceptionMsgRecv);
+                }
+                recv = new byte[(int)rbuf[16]];
+                Buffer.BlockCopy(rbuf, 16, recv, 0, recv.Length);
+
+                // check aelink packet
+                if (!ChkPacket(send, recv))
+                {
+                    throw new System.Exception(Resource.ExceptionMsg3 + " [" + System.Convert.ToString(MakeSum(recv), 16) + "] [" + System.Convert.ToString(recv[recv.Length - 1], 16) + "]");
+                }
             }
-            Udp.Client.ReceiveTimeout = ethTimeout;
-
-            send_data[0] = (byte)'E';           // ether mark
-            send_data[1] = (byte)'2';           // ether mark
-            send_data[2] = (byte)'A';           // Aelink code
-            send_data[3] = (byte)'C';
-
-            tmp = send_id;
-            send_data[14] = (byte)(tmp >> 0);
-            send_data[15] = (byte)(tmp >> 8);
-            send_id++;
-
-            // data copy aelinkpacket
-            Buffer.BlockCopy(send, 0, send_data, 16, send.Length);
-
-            try
+            finally
             {
-                Udp.Send(send_data, send_data.Length, m_ipEndPoint);
-                IPEndPoint remote = null;
-                rbuf = Udp.Receive(ref remote);
-            }
-            catch (Exception er)
-            {
-                throw new System.Exception(Resource.ExceptionMsgEth, er);
-            }
-            if (rbuf == null || rbuf.Length < 17)
-            {
-                throw new System.Exception(Resource.ExceptionMsgRecv);
-            }
-
-            // Result size
-            rsts = rbuf[9];
-            rsts <<= 8;
-            rsts |= (ushort)rbuf[8];
-
-            if ((0x1 & rsts) != 0)
-            {
-                // not success
-                throw new System.Exception(Resource.ExceptionMsg2 + "[0x" + String.Format("{0:X4}", rsts) + "]");
-            }
-
-            // fetch 
-            if (rbuf[16] < 2 || 16 + (int)rbuf[16] > rbuf.Length)
-            {
-                throw new System.Exception(Resource.ExceptionMsgRecv);
-            }
-            recv = new byte[(int)rbuf[16]];
-            Buffer.BlockCopy(rbuf, 16, recv, 0, recv.Length);
-
-            // check aelink packet
-            if (!ChkPacket(send, recv))
-            {
-                throw new System.Exception(Resource.ExceptionMsg3 + " [" + System.Convert.ToString(MakeSum(recv), 16) + "] [" + System.Convert.ToString(recv[recv.Length - 1], 16) + "]");
+                lockEvent.Set();
             }
         }
 

@@ -123,28 +123,29 @@ namespace aelink.Connection
         /// <param name="att">パケットの分析データ</param>
         public override void DBSend(byte[] send, ref byte[] recv, PacketAttributes att)
         {
-            // The timeout is saved before the lock is taken so it can be restored after a
-            // per-packet override.
-            var ttw = Port.ReadTimeout;
             lockEvent.WaitOne();
+            // The timeout is saved once the lock is held, so it is the default and not another
+            // packet's override, and it is restored on every way out below.
+            var ttw = Port.ReadTimeout;
             recv = null;
             if (!Port.IsOpen)
             {
                 lockEvent.Set();
                 throw new Exception(Resource.ExceptionMsg0);
             }
-            // Stale bytes are dropped so that only the reply to this packet is read.
-            Port.DiscardInBuffer();
-            Port.DiscardOutBuffer();
             // Zero means the packet uses the port's current timeout.
             if (att.Recvtimeout != 0)
                 Port.ReadTimeout = att.Recvtimeout;
             try
             {
+                // Stale bytes are dropped so that only the reply to this packet is read.
+                Port.DiscardInBuffer();
+                Port.DiscardOutBuffer();
                 Port.Write(send, 0, send.Length);
             }
             catch (Exception e)
             {
+                Port.ReadTimeout = ttw;
                 lockEvent.Set();
                 throw e;
             }
@@ -158,11 +159,13 @@ namespace aelink.Connection
                 }
                 catch (Exception e)
                 {
+                    Port.ReadTimeout = ttw;
                     lockEvent.Set();
                     throw new Exception(string.Format(Resource.ExceptionMsgLoopBack, e.Message), e);
                 }
                 if (recv == null)
                 {
+                    Port.ReadTimeout = ttw;
                     lockEvent.Set();
                     throw new Exception(Resource.ExceptionMsg1);
                 }
@@ -174,8 +177,7 @@ namespace aelink.Connection
             }
             catch (Exception e)
             {
-                // On these error paths ReadTimeout keeps the per-packet value, because the restore
-                // below is skipped.
+                Port.ReadTimeout = ttw;
                 lockEvent.Set();
                 throw new Exception(string.Format(Resource.ExceptionMsgRecv, e.Message), e);
             }

@@ -103,21 +103,28 @@ namespace aelink.Connection
         public override void Open()
         {
             Lock();
-            // The native return values are not checked, so isopen becomes true even if opening
-            // fails.
-            HlsOpen(0); HlsAddBoard(0);
-            isopen = true;
-            // Writes 500 to the word at 0x3DC. The two words after it are read back and rewritten
-            // unchanged.
-            uint BaseAdr = 0x400;
-            get4(0x3DC + BaseAdr);
-            uint modekey_sec = get4(0x3DE + BaseAdr);
-            uint macro_sec = get4(0x3E0 + BaseAdr);
-            set4(0x3DC + BaseAdr, 500);
-            set4(0x3DE + BaseAdr, modekey_sec);
-            set4(0x3E0 + BaseAdr, macro_sec);
-
-            UnLock();
+            // The mutex is released even when a native call throws, so other users of the
+            // driver do not hang.
+            try
+            {
+                // The native return values are not checked, so isopen becomes true even if opening
+                // fails.
+                HlsOpen(0); HlsAddBoard(0);
+                isopen = true;
+                // Writes 500 to the word at 0x3DC. The two words after it are read back and rewritten
+                // unchanged.
+                uint BaseAdr = 0x400;
+                get4(0x3DC + BaseAdr);
+                uint modekey_sec = get4(0x3DE + BaseAdr);
+                uint macro_sec = get4(0x3E0 + BaseAdr);
+                set4(0x3DC + BaseAdr, 500);
+                set4(0x3DE + BaseAdr, modekey_sec);
+                set4(0x3E0 + BaseAdr, macro_sec);
+            }
+            finally
+            {
+                UnLock();
+            }
         }
 
         /// <summary>
@@ -126,9 +133,15 @@ namespace aelink.Connection
         public override void Close()
         {
             Lock();
-            HlsClose();
-            isopen = false;
-            UnLock();
+            try
+            {
+                HlsClose();
+                isopen = false;
+            }
+            finally
+            {
+                UnLock();
+            }
         }
 
         /// <summary>
@@ -150,17 +163,22 @@ namespace aelink.Connection
             int rn;
             byte[] recv_buffer = new byte[255];
             Lock();
-            unsafe
+            try
             {
-                // send[0] is the packet length. The native call gets the bytes after it, without
-                // the length byte and one trailing byte, which gives send[0]-2 bytes. For example,
-                // send[0]=6 gives 4 bytes starting at send[1].
-                fixed (byte* sendAddr = &send[1])
-                fixed (byte* recvAddr = recv_buffer)
-                    rn = AelSend((byte)ch, sendAddr, (byte)(send[0] - 2), recvAddr, (byte)recv_buffer.Length);
+                unsafe
+                {
+                    // send[0] is the packet length. The native call gets the bytes after it, without
+                    // the length byte and one trailing byte, which gives send[0]-2 bytes. For example,
+                    // send[0]=6 gives 4 bytes starting at send[1].
+                    fixed (byte* sendAddr = &send[1])
+                    fixed (byte* recvAddr = recv_buffer)
+                        rn = AelSend((byte)ch, sendAddr, (byte)(send[0] - 2), recvAddr, (byte)recv_buffer.Length);
+                }
             }
-
-            UnLock();
+            finally
+            {
+                UnLock();
+            }
             // A zero count means no reply and is reported as an error. Unlike the serial drivers,
             // no packet check is done here.
             if (rn == 0)

@@ -67,11 +67,12 @@ namespace aelink.Connection
             {
                 Port.Open();
                 // The board is reset right after opening, inside the lock. If the reset fails,
-                // Open throws while the port stays open.
+                // the port is closed again and Open throws.
                 PISend("00,RESET");
             }
             catch (Exception e)
             {
+                Port.Close();
                 throw e;
             }
             finally
@@ -134,10 +135,11 @@ namespace aelink.Connection
                 lockEvent.Set();
                 throw new Exception(Resource.ExceptionMsg0);
             }
-            Port.DiscardInBuffer();
-            Port.DiscardOutBuffer();
             try
             {
+                // A device that has gone makes the discards throw; the catch below frees the lock.
+                Port.DiscardInBuffer();
+                Port.DiscardOutBuffer();
                 // The payload, which is the packet without the length byte and one trailing byte,
                 // is written into X(0) to X(n-1). SEND_B then transmits that many bytes.
                 for (int n = 0; n < send[0] - 2; n++)
