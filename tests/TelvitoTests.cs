@@ -33,6 +33,10 @@ namespace tests
             Assert.Equal("09 ", fields[1].MakeupText(reply));
             Assert.ThrowsAny<Exception>(() => fields[2].MakeupText(reply));
             Assert.Equal("", fields[0].MakeupText("[S]:05 01 05 07 12 " + Environment.NewLine));
+
+            // No count takes the rest of the reply; a reply too short for its count gives "".
+            var rest = AECmdOutputAttribute.FormCollection("all:3,hex:3@Hex,text:3!9@ASCII");
+            Assert.Equal(new[] { "3335", "07 0D ", "" }, rest.Select(f => f.MakeupText(reply)));
         }
 
         [Fact]

@@ -367,13 +367,13 @@ namespace telvito
       switch (Mode)
       {
         // Bytes are combined little-endian into an int. For example, bytes 0x34 0x12 give 4660.
-        // With Size -1 the loop does not run and the result is 0. A null or short block is caught
-        // and Mode, which is "" here, is returned.
+        // With Size -1 every byte of the block is taken. A null or short block is caught and
+        // Mode, which is "" here, is returned.
         case "":
           int num = 0;
           try
           {
-            for (int i = 0; i < Size; i++)
+            for (int i = 0; i < (Size == -1 ? bytes.Length : Size); i++)
             {
               num |= bytes[i] << (i * 8);
             }
@@ -388,7 +388,7 @@ namespace telvito
           string str = "";
           try
           {
-            for (int i = 0; i < Size; i++)
+            for (int i = 0; i < (Size == -1 ? bytes.Length : Size); i++)
             {
               str += string.Format("{0:X02} ", bytes[i]);
             }
@@ -400,7 +400,11 @@ namespace telvito
           return str;
 
         case "ASCII":
-          // Encoding.ASCII.GetString throws on a null block. Unknown modes give "".
+          // A reply too short for the block gives "", as in the other modes. Unknown modes give "".
+          if (bytes == null)
+          {
+            return "";
+          }
           return Encoding.ASCII.GetString(bytes);
       }
       return "";

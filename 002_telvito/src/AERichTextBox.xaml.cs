@@ -119,7 +119,7 @@ namespace telvito
             KeyStates leftState = Keyboard.GetKeyStates(Key.LeftCtrl);
             KeyStates rightState = Keyboard.GetKeyStates(Key.RightCtrl);
             // Zooms only while a Ctrl key is held; otherwise the wheel is left to scroll as usual.
-            if ((leftState == KeyStates.Down) || (rightState == KeyStates.Down))
+            if ((leftState & KeyStates.Down) == KeyStates.Down || (rightState & KeyStates.Down) == KeyStates.Down)
             {
                 double zv = zoomSlider.Value;
                 // The usual wheel notch has a Delta of 120, so one notch moves 0.1 * 120 / 2 = 6

@@ -27,14 +27,13 @@ namespace telvito
             {
                 using (StreamReader sr = new StreamReader(fileName))
                 {
-                    // Reading stops at the first empty line, and the early return skips setting
-                    // index to -1; it stays 0 from field default.
+                    // Empty lines are skipped.
                     while (sr.Peek() > -1)
                     {
                         string tmp = sr.ReadLine();
                         if (String.IsNullOrEmpty(tmp))
                         {
-                            return;
+                            continue;
                         }
                         history.Add(tmp);
                     }

@@ -15,6 +15,7 @@ namespace telvito
         int updateCount = 0;
         const int MaxTextUpdateCount = 5;
         string updateText = "";
+        readonly object updateLock = new object();
 
         public ScriptExecStream(System.Windows.Controls.RichTextBox txt,string f):base(f)
         {
@@ -27,7 +28,7 @@ namespace telvito
             if(updateCount!=0)
             {
                 System.Threading.Thread.Sleep(10);
-                lock (updateText)
+                lock (updateLock)
                 {
                     // The text box is updated only through its dispatcher, so writers never touch
                     // it directly.
@@ -41,7 +42,7 @@ namespace telvito
         public override void Clear()
         {
             System.Threading.Thread.Sleep(10);
-            lock (updateText)
+            lock (updateLock)
             {
                 // The reset is queued on the dispatcher, so it runs after any inserts queued
                 // before it.
@@ -70,7 +71,7 @@ namespace telvito
         {
             if (OutputTextBox == null) throw new Exception();
 
-            lock (updateText)
+            lock (updateLock)
             {
                 updateText += txt;
                 updateCount++;
@@ -95,6 +96,8 @@ namespace telvito
                     rng.ApplyPropertyValue(System.Windows.Documents.TextElement.ForegroundProperty, System.Windows.Media.Brushes.HotPink);
                 }
             }
+            // The text after the last line break, such as a prompt, goes in as it is.
+            GetContentEnd().Text = strs[strs.Length - 1];
             var cntStart = OutputTextBox.Document.ContentEnd;
             if(cntStart != null)
                 OutputTextBox.CaretPosition = cntStart;

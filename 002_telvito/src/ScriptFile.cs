@@ -29,7 +29,10 @@ namespace telvito
                     {
                         File.WriteAllText(sfd.FileName, p);
                     }
-                    catch { }
+                    catch (System.Exception e)
+                    {
+                        System.Windows.MessageBox.Show(e.Message);
+                    }
                 }
             }
         }
@@ -49,12 +52,16 @@ namespace telvito
                         byte[] bytes = new byte[fs.Length];
                         fs.Read(bytes, 0, bytes.Length);
                         fs.Close();
-                        Encoding encode = GetCode(bytes); //エンコード取得
+                        // Text whose encoding is not told by its bytes is read in the system's code page.
+                        Encoding encode = GetCode(bytes) ?? Encoding.Default; //エンコード取得
                         txt = encode.GetString(bytes);
 
                     }
-                }catch{}
-                // True whenever a file was picked; if reading or decoding throws, txt stays empty.
+                }catch(System.Exception e){
+                    // The error is shown and false returned, so the script in the editor stays.
+                    System.Windows.MessageBox.Show(e.Message);
+                    return false;
+                }
                 return true;
             }
             return false;

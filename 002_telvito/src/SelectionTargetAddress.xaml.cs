@@ -253,7 +253,7 @@ namespace telvito
             }
             else
             {
-                this.tokenSearchSlave.Cancel();
+                this.tokenSearchSlave?.Cancel();
             }
         }
     }

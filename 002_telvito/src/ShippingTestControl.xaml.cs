@@ -438,6 +438,10 @@ namespace telvito
             set
             {
                 sipping = value;
+                // The selected slot moves to its session in the new object, so edits are not made
+                // to the old one.
+                if (ActiveSetion != null)
+                    ActiveSetion = sipping.sessions.GetSession(ActiveSetion.key);
                 // A new sipping object changes every slot's title and enablement, so all slot
                 // bindings are refreshed.
                 UpdateView();
