@@ -131,6 +131,12 @@ namespace tests
         }
 
         [Fact]
+        public void PacketWithAZeroLengthByteIsRefused()
+        {
+            Assert.Null(AELinkPaket.Convert(new byte[] { 0, 1, 2, 3 }, 0));
+        }
+
+        [Fact]
         public void RowsCopyAsSpreadsheetTerminalScriptAndC()
         {
             Assert.Equal("1\tD\t8\t1\t16\t04 03 02 01 2A\t5\t1\t0\t07 33\t16909060\t\t7\t\t",
@@ -157,13 +163,16 @@ namespace tests
             db.SendReceiveExchange(2);
 
             var after = db.EachReader("select * from trace;").ToList();
-            Assert.Equal(new[] { 1, 2, 3 }, after.Select(r => r.No));
+            Assert.Equal(new[] { 1, 2, 3, 4 }, after.Select(r => r.No));
             Assert.Equal(before[0].SndData, after[0].SndData);
             Assert.Equal(before[1].SndData, after[1].SndData);
             Assert.Equal("<<edit exchange>>", after[1].RcvData);
             Assert.Equal(before[1].RcvData, after[2].SndData);
             Assert.Equal(before[2].SndData, after[2].RcvData);
             Assert.Equal(before[2].SndCommand, after[2].RcvStatus);
+            // The last reply is kept as a command with no reply.
+            Assert.Equal(before[2].RcvData, after[3].SndData);
+            Assert.Equal(new byte[] { 0, 0 }, new[] { after[3].RcvPaketLength, after[3].RcvAddress });
         }
 
         [Fact]

@@ -21,8 +21,8 @@ namespace aetrace
 
 		public static AELinkPaket Convert(byte[] data, int idx)
 		{
-			// Returns null when the length byte claims more bytes than data holds after idx.
-			if (data.Length < (data[idx] + idx))
+			// Returns null when the length byte is zero or claims more bytes than data holds after idx.
+			if (data[idx] == 0 || data.Length < (data[idx] + idx))
 			{
 				return null;
 			}

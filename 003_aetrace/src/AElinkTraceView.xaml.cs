@@ -293,12 +293,12 @@ namespace aetrace
 		{
 			// 複数選択
 			var t_list = dataGrid.SelectedItems;
-			// When there is no selection list, every row is copied and the selection is cleared
-			// afterwards.
-			if(null == t_list)
+			// When no row is selected, every row is copied; the rows are taken into a list of their
+			// own before the selection is cleared again.
+			if(0 == t_list.Count)
 			{
 				dataGrid.SelectAll();
-				t_list = dataGrid.SelectedItems;
+				t_list = new System.Collections.ArrayList(dataGrid.SelectedItems);
 				dataGrid.SelectedItem = null;
 			}
 

@@ -38,37 +38,43 @@ namespace aetrace
 				FileStream fs = new FileStream(GetTempFilePath(Index), FileMode.CreateNew);
 				BinaryWriter sw = new BinaryWriter(fs);
 
-				// 容量内で、シリアルからデータ取得
-				while (fs.Position < Properties.Settings.Default.StackFileSize)
+				// The file is closed however the loop ends, a read error or Exit's abort included.
+				try
 				{
-					int r = mCommPort.Read(buffer, 0, mCommPort.BytesToRead);
-					if (0 < r)
+					// 容量内で、シリアルからデータ取得
+					while (fs.Position < Properties.Settings.Default.StackFileSize)
 					{
-						// Each record is a length-prefixed timestamp string, a 4-byte count, then
-						// that many raw bytes.
-						sw.Write(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.ffff"));
-						sw.Write(r);
-						sw.Write(buffer, 0, r);
-						sw.Flush();
-					}
+						int r = mCommPort.Read(buffer, 0, mCommPort.BytesToRead);
+						if (0 < r)
+						{
+							// Each record is a length-prefixed timestamp string, a 4-byte count, then
+							// that many raw bytes.
+							sw.Write(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.ffff"));
+							sw.Write(r);
+							sw.Write(buffer, 0, r);
+							sw.Flush();
+						}
 
-					ReadAveSize = r;
-					OperationSize = fs.Position;
+						ReadAveSize = r;
+						OperationSize = fs.Position;
 
-					Thread.Sleep(10);
+						Thread.Sleep(10);
 
-					// ForcedScan ends the current file early. It is closed and capture continues
-					// in the next index.
-					if(forcedScan)
-					{
-						forcedScan = false;
-						break;
+						// ForcedScan ends the current file early. It is closed and capture continues
+						// in the next index.
+						if(forcedScan)
+						{
+							forcedScan = false;
+							break;
+						}
 					}
 				}
-
-				// ファイルクローズ
-				sw.Close();
-				fs.Close();
+				finally
+				{
+					// ファイルクローズ
+					sw.Close();
+					fs.Close();
+				}
 
 				Index++;
 			}

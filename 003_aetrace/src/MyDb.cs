@@ -79,12 +79,15 @@ namespace aetrace
 				cmd.CommandText = "select distinct " + name + " from trace order by " + name + ";";
 				try
 				{
-					SQLiteDataReader dr = cmd.ExecuteReader();
-					while (dr.Read())
+					using (SQLiteDataReader dr = cmd.ExecuteReader())
 					{
-						lst.Add(dr.GetInt32(0));
+						while (dr.Read())
+						{
+							// A row without this address adds none.
+							if (!dr.IsDBNull(0))
+								lst.Add(dr.GetInt32(0));
+						}
 					}
-					dr.Close();
 					return;
 				}
 				catch
@@ -276,6 +279,19 @@ namespace aetrace
 						vals0 = vals1;
 					}
 					dr.Close();
+
+					// The last row's reply becomes a command with no reply, so it is not lost.
+					using (SQLiteCommand last = Connection.CreateCommand())
+					{
+						last.CommandText = "insert into trace values(@id,@date,@pkat,@axis,@sts,@data,0,0,0,'',0);";
+						last.Parameters.AddWithValue("@id", id);
+						last.Parameters.AddWithValue("@date", vals0[1]);
+						last.Parameters.AddWithValue("@pkat", vals0[6]);
+						last.Parameters.AddWithValue("@axis", vals0[7]);
+						last.Parameters.AddWithValue("@sts", vals0[8]);
+						last.Parameters.AddWithValue("@data", vals0[9]);
+						last.ExecuteNonQuery();
+					}
 
 					tran.Commit();
 				}

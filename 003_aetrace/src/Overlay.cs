@@ -54,7 +54,7 @@ namespace aetrace
 			nameof(ActiveLayerIndex), typeof(int), typeof(Overlay),
 				new PropertyMetadata(-1, OnActiveContentOverlayProperty));
 
-		Panel panel = new StackPanel();
+		Panel panel = new OverlayContainer();
 		public new UIElementCollection Children { get { return panel.Children; } }
 
 		public int ActiveLayerIndex
@@ -96,16 +96,19 @@ namespace aetrace
 		{
 			base.OnApplyTemplate();
 
-			GetTemplateChild("PART_OverlaidContainer");
+			var part = GetTemplateChild("PART_OverlaidContainer") as Decorator;
+			if (part != null)
 			{
 				var t = new ContentPresenter();
 				var c = new OverlayContainer();
 
+				// The layer panel leaves the container of an earlier template before it joins this one.
+				(panel.Parent as Panel)?.Children.Remove(panel);
 				// The content presenter is added first so the layer panel is drawn above it.
 				c.Children.Add(t);
 				c.Children.Add(panel);
 
-				AddVisualChild(c);
+				part.Child = c;
 			}
 		}
 	}

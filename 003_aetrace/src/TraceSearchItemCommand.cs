@@ -9,10 +9,10 @@ namespace aetrace
     public class TraceSearchItemCommand : TraceSearchItemSelection
     {
         /// <summary>
-        /// These fields are static, so every command item shares one list and one timestamp.
+        /// Each command item keeps its own list and the update time of the database it came from.
         /// </summary>
-        static DateTime LastUpdate;
-        static ObservableCollection<string> Lists;
+        DateTime LastUpdate;
+        ObservableCollection<string> Lists;
 
         public TraceSearchItemCommand(string target, string column, string menber)
             : base(target, column, menber)

@@ -34,26 +34,54 @@ namespace aetrace
         public override Visibility TextVisibility { get { return Visibility.Visible; } }
 
         /// <summary>
-        /// Only term_idx 0–3 give a clause. Indices 4–7 return null.
+        /// Each term turns the text into bytes and keeps the rows whose data text holds them, as
+        /// the data column lists bytes ("34 12"). Values are written low byte first. Text that does
+        /// not fit the term throws.
         /// </summary>
         public override string GetWhere(int term_idx, string txt)
         {
             if (string.IsNullOrWhiteSpace(txt))
                 return null;
 
-            // Hex input, with a range of 00–FF. Other text throws.
-            Byte val = Convert.ToByte(txt, 16);
+            byte[] val;
             switch (term_idx) {
                 case 0:
-                    return string.Format("({0} == {1})", TargetColumn, val);
+                    // A hex value takes as many bytes as it needs, so "1234" looks for "34 12".
+                    uint v = Convert.ToUInt32(txt, 16);
+                    val = BitConverter.GetBytes(v);
+                    Array.Resize(ref val, v > 0xFFFFFF ? 4 : v > 0xFFFF ? 3 : v > 0xFF ? 2 : 1);
+                    break;
                 case 1:
-                    return string.Format("({0} != {1})", TargetColumn, val);
+                    // Hex digits in the order typed, so "1234" looks for "12 34"; an odd count
+                    // gets a leading zero.
+                    if (txt.Length % 2 == 1)
+                        txt = "0" + txt;
+                    val = new byte[txt.Length / 2];
+                    for (int i = 0; i < val.Length; i++)
+                        val[i] = Convert.ToByte(txt.Substring(i * 2, 2), 16);
+                    break;
                 case 2:
-                    return string.Format("({0} > {1})", TargetColumn, val);
+                    val = new byte[] { (byte)Convert.ToSByte(txt) };
+                    break;
                 case 3:
-                    return string.Format("({0} < {1})", TargetColumn, val);
+                    val = BitConverter.GetBytes(Convert.ToInt16(txt));
+                    break;
+                case 4:
+                    val = BitConverter.GetBytes(Convert.ToInt32(txt));
+                    break;
+                case 5:
+                    val = new byte[] { Convert.ToByte(txt) };
+                    break;
+                case 6:
+                    val = BitConverter.GetBytes(Convert.ToUInt16(txt));
+                    break;
+                case 7:
+                    val = BitConverter.GetBytes(Convert.ToUInt32(txt));
+                    break;
+                default:
+                    return null;
             }
-            return null;
+            return string.Format("({0} like '%{1}%')", TargetColumn, Global.ChgBin2String(val).Trim());
         }
     }
 }

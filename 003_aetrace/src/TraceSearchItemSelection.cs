@@ -40,16 +40,16 @@ namespace aetrace
             dbCmd.CommandText = string.Format("select distinct {0} from trace order by {0};", TargetColumn);
 
             try {
-                SQLiteDataReader dbReader = dbCmd.ExecuteReader();
-                while (dbReader.Read()) {
-                    // Values are shown as two hex digits so that GetWhere's hex parse reads them
-                    // back unchanged.
-                    int val = Convert.ToInt32(dbReader.GetValue(0));
-                    newlist.Add(string.Format("{0:X02}", val));
-                }
                 // Any exception is swallowed, so the list may be partial or hold only the empty
-                // entry.
-                dbReader.Close();
+                // entry; the reader is closed either way.
+                using (SQLiteDataReader dbReader = dbCmd.ExecuteReader()) {
+                    while (dbReader.Read()) {
+                        // Values are shown as two hex digits so that GetWhere's hex parse reads them
+                        // back unchanged.
+                        int val = Convert.ToInt32(dbReader.GetValue(0));
+                        newlist.Add(string.Format("{0:X02}", val));
+                    }
+                }
             }
             catch {
             }
