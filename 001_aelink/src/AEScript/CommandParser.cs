@@ -113,8 +113,7 @@ namespace aelink.AEScript
                 {
                     // Drops the first seven characters of the class name, so "CommandSend" becomes
                     // "send". A duplicate key makes Add throw.
-                    string ttn = it.Name.Substring(7).ToLower();
-                    list.Add(ttn, it);
+                    list.Add(it.Name.Substring(7).ToLower(), it);
                 }
             }
             cmdElementList = list;

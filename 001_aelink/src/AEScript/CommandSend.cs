@@ -61,9 +61,9 @@ namespace aelink.AEScript
             string ss;
             try
             {
-                int iddx1 = blk.IndexOf('(');
-                int iddx2 = blk.IndexOf(')');
-                ss = blk.Substring(iddx1 + 1, iddx2 - iddx1 - 1);
+                int open = blk.IndexOf('(');
+                int close = blk.IndexOf(')');
+                ss = blk.Substring(open + 1, close - open - 1);
                 ss = ss.Trim();
             }
             catch

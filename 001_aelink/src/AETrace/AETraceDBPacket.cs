@@ -24,30 +24,30 @@ namespace aelink.AETrace
         /// Reads columns 0 to 11 by position, so the result set must carry a twelfth message column
         /// after the eleven trace columns.
         /// </summary>
-        public AETraceDBPacket(SQLiteDataReader rder)
+        public AETraceDBPacket(SQLiteDataReader reader)
         {
             try
             {
                 #region error check
                 // Touching column 1 first makes a reader with no current row throw before any
                 // field is assigned.
-                var p = rder[1];
+                var p = reader[1];
                 #endregion error check
 
-                ID = rder.GetInt32(0);
-                Date = rder.GetDateTime(1);
-                SendPacket = (byte)rder.GetInt32(2);
-                SendAxis = (byte)rder.GetInt32(3);
-                SendCommand = (byte)rder.GetInt32(4);
-                SendData = rder.GetString(5);
-                RecvPacket = (byte)rder.GetInt32(6);
-                RecvAxis = (byte)rder.GetInt32(7);
-                RecvStatus = (byte)rder.GetInt32(8);
-                RecvData = rder.GetString(9);
+                ID = reader.GetInt32(0);
+                Date = reader.GetDateTime(1);
+                SendPacket = (byte)reader.GetInt32(2);
+                SendAxis = (byte)reader.GetInt32(3);
+                SendCommand = (byte)reader.GetInt32(4);
+                SendData = reader.GetString(5);
+                RecvPacket = (byte)reader.GetInt32(6);
+                RecvAxis = (byte)reader.GetInt32(7);
+                RecvStatus = (byte)reader.GetInt32(8);
+                RecvData = reader.GetString(9);
                 // err_id is read as a signed int and reinterpreted as unsigned.
-                ErrorID = (UInt32)rder.GetInt32(10);
+                ErrorID = (UInt32)reader.GetInt32(10);
 
-                Message = rder.GetString(11);
+                Message = reader.GetString(11);
             }
             catch (Exception e) { throw e; }
         }

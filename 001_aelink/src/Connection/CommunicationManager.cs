@@ -132,7 +132,6 @@ namespace aelink.Connection
             // fixed list of baud rates and modes for it.
             Regex r = new Regex("(COM[1-9][0-9]?[0-9]?)");
             ManagementClass mcPnPEntity = new ManagementClass("Win32_PnPEntity");
-            String retIP = "";
             foreach (ManagementObject mo in mcPnPEntity.GetInstances())
             {
                 object o = mo.GetPropertyValue("Name");
@@ -142,13 +141,11 @@ namespace aelink.Connection
 
                     if (r.IsMatch(text))
                     {
-                        retIP = r.Match(text).Value;
-
                         string[] strPara =
                         { "38400", "115200", "153600", "307200","614400",
                           "38400 loopback", "115200 loopback", "307200 loopback",
                         "PI","etc"};
-                        lst.Add(new PortSelectItem(retIP, strPara , text));
+                        lst.Add(new PortSelectItem(r.Match(text).Value, strPara , text));
                     }
                 }
             }

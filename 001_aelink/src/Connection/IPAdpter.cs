@@ -76,7 +76,6 @@ namespace aelink.Connection
             // share the send buffer, the sequence number or the socket.
             try
             {
-                ushort tmp;
                 byte[] rbuf;
                 ushort rsts;
 
@@ -105,9 +104,8 @@ namespace aelink.Connection
                 send_data[2] = (byte)'A';           // Aelink code
                 send_data[3] = (byte)'C';
 
-                tmp = send_id;
-                send_data[14] = (byte)(tmp >> 0);
-                send_data[15] = (byte)(tmp >> 8);
+                send_data[14] = (byte)(send_id >> 0);
+                send_data[15] = (byte)(send_id >> 8);
                 send_id++;
 
                 // data copy aelinkpacket
@@ -131,7 +129,7 @@ namespace aelink.Connection
                 // Result size
                 rsts = rbuf[9];
                 rsts <<= 8;
-                rsts |= (ushort)rbuf[8];
+                rsts |= rbuf[8];
 
                 if ((0x1 & rsts) != 0)
                 {
@@ -140,11 +138,11 @@ namespace aelink.Connection
                 }
 
                 // fetch 
-                if (rbuf[16] < 2 || 16 + (int)rbuf[16] > rbuf.Length)
+                if (rbuf[16] < 2 || 16 + rbuf[16] > rbuf.Length)
                 {
                     throw new System.Exception(Resource.ExceptionMsgRecv);
                 }
-                recv = new byte[(int)rbuf[16]];
+                recv = new byte[rbuf[16]];
                 Buffer.BlockCopy(rbuf, 16, recv, 0, recv.Length);
 
                 // check aelink packet

@@ -75,8 +75,7 @@ namespace aelink.Connection
             {
             }
 
-            bool newMutex = false;
-            sendMutex = new System.Threading.Mutex(false, mutex_id, out newMutex);
+            sendMutex = new System.Threading.Mutex(false, mutex_id);
         }
 
         /// <summary>
@@ -234,7 +233,7 @@ namespace aelink.Connection
         /// <returns>2Bytes</returns>
         public static UInt16 get2(uint address)
         {
-            return (UInt16)(get(address) | (UInt16)(get(address + 1) << 8));
+            return (UInt16)(get(address) | get(address + 1) << 8);
         }
 
         /// <summary>
@@ -254,10 +253,10 @@ namespace aelink.Connection
         /// <param name="data">4Bytes dataを書き込み</param>
         public static void set4(uint address, uint data)
         {
-            set(address, (byte)((uint)data & 0xFF));
-            set(address + 1, (byte)((uint)(data >> 8) & 0xFF));
-            set(address + 2, (byte)((uint)(data >> 16) & 0xFF));
-            set(address + 3, (byte)((uint)(data >> 24) & 0xFF));
+            set(address, (byte)(data & 0xFF));
+            set(address + 1, (byte)((data >> 8) & 0xFF));
+            set(address + 2, (byte)((data >> 16) & 0xFF));
+            set(address + 3, (byte)((data >> 24) & 0xFF));
         }
 
         /// <summary>

@@ -234,17 +234,16 @@ namespace aelink.Connection
                 System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(Port.PortName);
                 System.Management.ManagementClass cls = new System.Management.ManagementClass("Win32_PnPEntity");
 
-                foreach (System.Management.ManagementObject vt in cls.GetInstances())
+                foreach (System.Management.ManagementObject entity in cls.GetInstances())
                 {
-                    object o = vt.GetPropertyValue("Name");
+                    object o = entity.GetPropertyValue("Name");
                     if (o != null)
                     {
-                        string ttn = o.ToString();
-                        if (reg.IsMatch(ttn))
+                        if (reg.IsMatch(o.ToString()))
                         {
                             try
                             {
-                                return new Guid(vt.GetPropertyValue("ClassGuid").ToString());
+                                return new Guid(entity.GetPropertyValue("ClassGuid").ToString());
                             }
                             catch (Exception)
                             {
