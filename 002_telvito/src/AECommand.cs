@@ -111,7 +111,7 @@ namespace telvito
       var bm = GetCommandButtonFramework();
 
       var ui = sender as System.Windows.Controls.Control;
-      var cmd = GetAECmd(ui); ;
+      var cmd = GetAECmd(ui);
 
       var msg = GetCommandMessageText(ui);
       var tt = ui.ToolTip as System.Windows.Controls.ToolTip;
@@ -136,7 +136,7 @@ namespace telvito
     //---------------------------------------------------------------
     // 出力 AEResult
     public static readonly DependencyProperty AERecvProperty = DependencyProperty.RegisterAttached("AERecv",
-      typeof(string), typeof(AECommand), new UIPropertyMetadata((string)""));
+      typeof(string), typeof(AECommand), new UIPropertyMetadata(""));
 
     [AttachedPropertyBrowsableForType(typeof(System.Windows.Controls.Button))]
     public static void SetAERecv(UIElement element, string value)
@@ -243,7 +243,7 @@ namespace telvito
 
   /// <summary>
   /// One output target parsed from AERecv. The entries are comma-separated, in the form
-  /// name:skip!count.line@mode. For example, "val:3!2.1@Hex" gives Name val, ByteCount 3, Size 2,
+  /// name:skip!count.line@mode. For example, "val:3!2.1@Hex" gives Name val, SkipCount 3, Size 2,
   /// Line 1 and Mode Hex.
   /// </summary>
   public class AECmdOutputAttribute
@@ -274,7 +274,7 @@ namespace telvito
               mode = c;
               continue;
           }
-          switch ((char)mode)
+          switch (mode)
           {
             case (char)0: target += c.ToString(); break;
             case ':': skipcount += c.ToString(); break;
@@ -293,11 +293,11 @@ namespace telvito
           {
             // With no ':' part, the first 3 space-separated tokens of the reply line are skipped.
             // With no '!' part, Size is -1, meaning all remaining tokens.
-            cxt.ByteCount = 3;
+            cxt.SkipCount = 3;
           }
           else
           {
-            cxt.ByteCount = Convert.ToInt32(skipcount);
+            cxt.SkipCount = Convert.ToInt32(skipcount);
           }
           if (bytecount == "")
           {
@@ -328,9 +328,9 @@ namespace telvito
     public int Line { get; set; }
 
     /// <summary>
-    /// Number of leading tokens to skip, not a byte count.
+    /// Number of leading tokens to skip.
     /// </summary>
-    public int ByteCount { get; set; }
+    public int SkipCount { get; set; }
 
     public int Size { get; set; }
 
@@ -421,13 +421,13 @@ namespace telvito
       int max;
       if (this.Size == -1)
       {
-        // With Size -1 the last token is excluded. For example, 6 tokens with ByteCount 3 parse
+        // With Size -1 the last token is excluded. For example, 6 tokens with SkipCount 3 parse
         // tokens 3 and 4.
         max = arr.Length - 1;
       }
       else
       {
-        max = ByteCount + Size;
+        max = SkipCount + Size;
       }
       // With a fixed Size, max has to be at most Length - 1, so at least one token must follow the
       // requested block.
@@ -435,11 +435,11 @@ namespace telvito
       {
         return null;
       }
-      for (int i = this.ByteCount; i < max; i++)
+      for (int i = this.SkipCount; i < max; i++)
       {
         if (arr.Length > i && !string.IsNullOrWhiteSpace(arr[i]))
         {
-          ret.Add((byte)Convert.ToByte(arr[i], 16));
+          ret.Add(Convert.ToByte(arr[i], 16));
         }
       }
       return ret.ToArray();

@@ -32,23 +32,23 @@ namespace telvito
     /// </summary>
     private static void AutoToolTipTitlePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
     {
-      var border = sender as RibbonButton;
-      if (border == null)
+      var button = sender as RibbonButton;
+      if (button == null)
       {
-        var bite = sender as RibbonToggleButton;
-        if (bite == null)
+        var toggleButton = sender as RibbonToggleButton;
+        if (toggleButton == null)
         {
           return;
         }
         // The handler is removed before it is added, so repeated changes never stack it.
-        bite.ToolTipTitle = " ";
-        bite.ToolTipOpening -= btn_ToolTipOpening;
-        bite.ToolTipOpening += btn_ToolTipOpening;
+        toggleButton.ToolTipTitle = " ";
+        toggleButton.ToolTipOpening -= btn_ToolTipOpening;
+        toggleButton.ToolTipOpening += btn_ToolTipOpening;
         return;
       }
-      border.ToolTipTitle = " ";
-      border.ToolTipOpening -= btn_ToolTipOpening;
-      border.ToolTipOpening += btn_ToolTipOpening;
+      button.ToolTipTitle = " ";
+      button.ToolTipOpening -= btn_ToolTipOpening;
+      button.ToolTipOpening += btn_ToolTipOpening;
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace telvito
 {
   public class CommandButtonFramework
   {
-    public byte TargetAsddress { get; set; }
+    public byte TargetAddress { get; set; }
 
     // 実行に使うコントロールの親
     public Control ActiveControl { get; set; }
@@ -94,14 +94,14 @@ namespace telvito
     }
 
     /// <summary>
-    /// l includes its brackets. "[adr]" is reserved for TargetAsddress.
+    /// l includes its brackets. "[adr]" is reserved for TargetAddress.
     /// </summary>
     private string GetElementValue(string l)
     {
       string name = l.Substring(1, l.Length - 2);
       if (name == "adr")
       {
-        return TargetAsddress.ToString();
+        return TargetAddress.ToString();
       }
       var e = GetTargetControl(name);
       if (e != null)

@@ -29,8 +29,7 @@ namespace telvito
         aelink.AETrace.AETraceDB db;
         public MyAdpterLog()
         {
-            string fName = LogSaveFilePath;
-            db = new aelink.AETrace.AETraceDB(fName);
+            db = new aelink.AETrace.AETraceDB(LogSaveFilePath);
         }
         ~MyAdpterLog()
         {
@@ -41,80 +40,80 @@ namespace telvito
         bool recCommand;
         public override void ExitPacket(byte[] snd, byte[] rcv, Exception error, aelink.Connection.PacketAttributes att)
         {
-            string rTmp2 = ChgBin2String(snd);
-            string rTmp3;
+            string sendText = ChgBin2String(snd);
+            string recvText;
             if (error != null)
             {
-                rTmp3 = error.Message;
+                recvText = error.Message;
                 // For a failed packet the received bytes are shown in brackets after the error
                 // message.
-                if (rTmp3 != null)
+                if (recvText != null)
                 {
-                    rTmp3 += "[" + ChgBin2String(rcv) + "]";
+                    recvText += "[" + ChgBin2String(rcv) + "]";
                 }
             }
             else
             {
-                rTmp3 = ChgBin2String(rcv);
+                recvText = ChgBin2String(rcv);
                 //引数１バイト目
                 if (rcv[2] != 0x00)
                 {
-                    rTmp3 += ":";
+                    recvText += ":";
                     //Bit0
                     if ((rcv[2] & 0x01) == 0x01)
                     {
-                        rTmp3 += " [Running]";
+                        recvText += " [Running]";
                     }
                     //Bit1
                     if ((rcv[2] & 0x02) == 0x02)
                     {
-                        rTmp3 += " [No command execution(AE only)]";
+                        recvText += " [No command execution(AE only)]";
                     }
                     //Bit2
                     if ((rcv[2] & 0x04) == 0x04)
                     {
-                        rTmp3 += " [In alarm]";
+                        recvText += " [In alarm]";
                     }
                     //Bit3
                     if ((rcv[2] & 0x08) == 0x08)
                     {
-                        rTmp3 += " [Data read request]";
+                        recvText += " [Data read request]";
                     }
                     //Bit4
                     if ((rcv[2] & 0x10) == 0x10)
                     {
-                        rTmp3 += " [Reclaim command]";
+                        recvText += " [Reclaim command]";
                     }
                     //Bit5
                     if ((rcv[2] & 0x20) == 0x20)
                     {
-                        rTmp3 += " [Command error]";
+                        recvText += " [Command error]";
                     }
                     //Bit6
                     if ((rcv[2] & 0x40) == 0x40)
                     {
-                        rTmp3 += " [Abnormal]";
+                        recvText += " [Abnormal]";
                     }
                     //Bit7
                     if ((rcv[2] & 0x80) == 0x80)
                     {
-                        rTmp3 += " [Communication error]";
+                        recvText += " [Communication error]";
                     }
                 }
             }
             if (InsPacket != null)
             {
-                InsPacket(rTmp2, rTmp3,att);
+                InsPacket(sendText, recvText,att);
             }
             // The database is given the raw bytes and an empty string when there was no error.
             db.InsPacket(snd, rcv, error != null ? error.Message : "");
         }
         protected string ChgBin2String(byte[] bin)
         {
-            string rT = "";
+            string ret = "";
             if (bin == null)
             {
-                return rT;
+                return ret;
             }
             foreach (byte b in bin)
             {
@@ -127,9 +126,9 @@ namespace telvito
                 {
                     t = "0" + t;
                 }
-                rT += t + " ";
+                ret += t + " ";
             }
-            return rT;
+            return ret;
         }
 
         public void RecStart() { recCommand = true; }

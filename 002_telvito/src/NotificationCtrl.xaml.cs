@@ -41,12 +41,12 @@ namespace telvito
 
         public string ButtonText { get; private set; }
 
-        internal void ShowMessage(string txt,string title,Action clk,string buttanname,Action buttonexec,MessageBoxImage img)
+        internal void ShowMessage(string txt,string title,Action clk,string buttonName,Action buttonexec,MessageBoxImage img)
         {
             textblock2.Text = Note = txt;
             textblock1.Text = Title = title;
             mouseDownAction = clk;
-            btnAction.Content = ButtonText = buttanname;
+            btnAction.Content = ButtonText = buttonName;
             buttonAction = buttonexec;
             ImageType = img;
 
@@ -120,10 +120,10 @@ namespace telvito
             if(timer!=null)
                 timer.Stop();
             //アニメーション開始
-            O_CAnimation(w, h);
+            OpenCloseAnimation(w, h);
         }
 
-        private void O_CAnimation(double w,double h)
+        private void OpenCloseAnimation(double w,double h)
         {
             Storyboard storyboard = new Storyboard();
             storyboard.Completed += s_Completed;
@@ -171,7 +171,7 @@ namespace telvito
                 mouseDownAction();
             }
 
-            O_CAnimation(0, 0);
+            OpenCloseAnimation(0, 0);
         }
 
         private System.Windows.Media.ImageSource ConvertIcon2ImageSource(System.Drawing.Icon i)

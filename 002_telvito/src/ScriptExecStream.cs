@@ -88,7 +88,7 @@ namespace telvito
             string[] strs = txt.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
             for(int i=0;i<strs.Length-1;i++)
             {
-                var rng = WriteLine(strs[i]);
+                var rng = WriteTextLine(strs[i]);
                 // Any line containing "Err" is coloured, including error output, which ErrorWrited
                 // prefixes with "Err ".
                 if (strs[i].IndexOf("Err") >= 0)
@@ -98,18 +98,18 @@ namespace telvito
             }
             // The text after the last line break, such as a prompt, goes in as it is.
             GetContentEnd().Text = strs[strs.Length - 1];
-            var cntStart = OutputTextBox.Document.ContentEnd;
-            if(cntStart != null)
-                OutputTextBox.CaretPosition = cntStart;
-            Thickness nullMerge = new Thickness(0);
+            var contentEnd = OutputTextBox.Document.ContentEnd;
+            if(contentEnd != null)
+                OutputTextBox.CaretPosition = contentEnd;
+            Thickness zeroMargin = new Thickness(0);
             // Zero block margins so consecutive lines show without paragraph gaps.
             foreach(var a in OutputTextBox.Document.Blocks)
             {
-                a.Margin = nullMerge;
+                a.Margin = zeroMargin;
             }
         }
 
-        public System.Windows.Documents.TextRange WriteLine(string txt)
+        public System.Windows.Documents.TextRange WriteTextLine(string txt)
         {
             var trng = GetContentEnd();
             trng.Text = txt+Environment.NewLine;

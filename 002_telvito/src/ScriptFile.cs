@@ -39,15 +39,15 @@ namespace telvito
 
         public bool Open(out string txt)
         {
-            OpenFileDialog sfd = new OpenFileDialog();
-            sfd.Filter = "text file|*.txt|すべてのファイル|*.*";
-            sfd.FilterIndex = 0;
+            OpenFileDialog ofd = new OpenFileDialog();
+            ofd.Filter = "text file|*.txt|すべてのファイル|*.*";
+            ofd.FilterIndex = 0;
             // Assigned before the dialog so the out value is set even when the user cancels.
             txt = "";
-            if (sfd.ShowDialog() == true)
+            if (ofd.ShowDialog() == true)
             {
                 try{
-                    using (FileStream fs = new FileStream(sfd.FileName, FileMode.Open, FileAccess.Read))
+                    using (FileStream fs = new FileStream(ofd.FileName, FileMode.Open, FileAccess.Read))
                    {
                         byte[] bytes = new byte[fs.Length];
                         fs.Read(bytes, 0, bytes.Length);

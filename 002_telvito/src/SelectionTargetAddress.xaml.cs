@@ -94,7 +94,7 @@ namespace telvito
             }
 
             // Slot 0 is the current target for sent commands.
-            cbfw.TargetAsddress = Properties.Settings.Default.ButtonHysAddre0;
+            cbfw.TargetAddress = Properties.Settings.Default.ButtonHysAddre0;
         }
 
         /// <summary>
@@ -153,7 +153,6 @@ namespace telvito
             }
 
             var target = button.Content as string;
-            target.Split('[');
 
             this.RoolHysAddre(Convert.ToByte(target.Split('[')[0].Trim()));
         }
@@ -209,8 +208,7 @@ namespace telvito
                     // recv[0] is read as a length; the name is recv[0] - 4 bytes from index 3,
                     // e.g. recv[0] = 10 reads bytes 3 to 8.
                     var name = Encoding.ASCII.GetString(recv, 3, recv[0] - 4)
-                        .Replace('\r', ' ')
-                        .ToString();
+                        .Replace('\r', ' ');
 
                     node.Connection = true;
                     node.Name = name;

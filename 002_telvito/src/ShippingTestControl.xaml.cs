@@ -166,7 +166,7 @@ namespace telvito
 
             // This gives the active slot's own array index. Key "0" gives -1, and after the wrap
             // below that lands one step back on tb9 at index 8.
-            var index = Convert.ToInt32((ActiveSetion as sippingSessionsSession).key) - 1;
+            var index = Convert.ToInt32(ActiveSetion.key) - 1;
             // Only the other nine slots are tried here; the current slot is never reselected. If
             // none of them is enabled, the selection stays where it is.
             for (int i = 1; i < 10; ++i )
@@ -192,7 +192,7 @@ namespace telvito
 
             // The key value is already the array index of the following slot. For example, key "9"
             // gives 9 (tb0), and key "0" gives 0 (tb1).
-            var index = Convert.ToInt32((ActiveSetion as sippingSessionsSession).key);
+            var index = Convert.ToInt32(ActiveSetion.key);
             for (int i = 0; i < 10; ++i)
             {
                 // i runs from 0 to 9, so the current slot itself is tried last, at key+9 wrapped.

@@ -28,25 +28,25 @@ namespace telvito
 
         private void textbox_KeyDown(object sender, KeyEventArgs e)
         {
-            var Key = e.Key;
-            if (Key == Key.LeftShift)
+            var key = e.Key;
+            if (key == Key.LeftShift)
                 return;
             // Left Shift returns before this line, leaving Handled as it was. Every key that is
             // not listed below ends up handled, so the text box ignores it.
             e.Handled = false;
 
-            if (System.Windows.Input.Key.Oem1 == Key || Key.Oem2 == Key)
+            if (Key.Oem1 == key || Key.Oem2 == key)
                 return;
             // * /
-            if (Key.Multiply == Key || Key.Divide == Key)
+            if (Key.Multiply == key || Key.Divide == key)
                 return;
             // + -
-            if (Key.OemPlus == Key || Key.OemMinus == Key)
+            if (Key.OemPlus == key || Key.OemMinus == key)
                 return;
             // + -
-            if (Key.Add == Key || Key.Subtract == Key)
+            if (Key.Add == key || Key.Subtract == key)
                 return;
-            if ((Key.D0 <= Key && Key <= Key.D9) || (Key.NumPad0 <= Key && Key <= Key.NumPad9) || Key.Delete == Key || Key.Back == Key)
+            if ((Key.D0 <= key && key <= Key.D9) || (Key.NumPad0 <= key && key <= Key.NumPad9) || Key.Delete == key || Key.Back == key)
                 return;
 
             // Text that does not come from a key press bypasses this filter, but TextChanged still

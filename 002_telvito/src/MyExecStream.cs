@@ -53,7 +53,7 @@ namespace telvito
         /// <summary>
         /// Red at alpha 192, so error text is slightly see-through.
         /// </summary>
-        Brush errorTextBrush = new SolidColorBrush(Color.FromArgb((byte)192, (byte)0xFF, (byte)0, (byte)0));
+        Brush errorTextBrush = new SolidColorBrush(Color.FromArgb(192, 0xFF, 0, 0));
 
         protected override void ErrorWrited()
         {
@@ -63,7 +63,7 @@ namespace telvito
         }
         protected override void Writed()
         {
-            TextRange t = WriteText(GetStdoutString());
+            WriteText(GetStdoutString());
         }
     }
 }
