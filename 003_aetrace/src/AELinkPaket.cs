@@ -33,7 +33,7 @@ namespace aetrace
 			// For example, 04 01 02 must end with 07.
 			for (int i = 0; i < paket.Data[0] - 1; i++)
 			{
-				sum += (paket.Data[i]);
+				sum += paket.Data[i];
 			}
 
 			if (paket.Sum == sum)

@@ -55,7 +55,7 @@ namespace aetrace
 				new PropertyMetadata(-1, OnActiveContentOverlayProperty));
 
 		Panel panel = new OverlayContainer();
-		public new UIElementCollection Children { get { return panel.Children; } }
+		public UIElementCollection Children { get { return panel.Children; } }
 
 		public int ActiveLayerIndex
 		{

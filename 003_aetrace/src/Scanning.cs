@@ -23,9 +23,6 @@ namespace aetrace
 		}
 		protected override void ReadProc()
 		{
-
-			byte[] rbuf = new byte[READ_BUFFER];
-
 			ScanningAgent agent = new ScanningAgent();
 			agent.PaketDiscoverying += new Action<AELinkPaketSettion>(agent_PaketDiscoverying);
 			agent.OnMakePaket += new Action<AELinkPaket>(agent_OnMakePaket);
@@ -64,10 +61,10 @@ namespace aetrace
 					{
 						try
 						{
-							string mid = reader.ReadString();
+							string time = reader.ReadString();
 							int length = reader.ReadInt32();
 							byte[] rbody = reader.ReadBytes(length);
-							agent.Commit(mid, rbody);
+							agent.Commit(time, rbody);
 
 						}
 						catch (Exception)

@@ -45,7 +45,7 @@ namespace aetrace
             return packet;
         }
 
-        private int getTargetPaketSize(int idx, int offset)
+        private int getTargetPaketEnd(int idx, int offset)
         {
             int next = idx + offset;
             // The first byte of a packet is its length, so idx 10 with length byte 6 gives an end
@@ -84,7 +84,7 @@ namespace aetrace
                     return;
                 }
                 // 次のデータの位置を求める。
-                int next = this.getTargetPaketSize(idx, 0);
+                int next = this.getTargetPaketEnd(idx, 0);
                 // 4=3+1
                 if (next - idx < 4) { ++idx; continue; }
                 if (next - idx > 64) { ++idx; continue; }
@@ -104,7 +104,7 @@ namespace aetrace
                     Copy2Next(size, idx, now);
                     return;
                 }
-                next = this.getTargetPaketSize(idx, p1.Size);
+                next = this.getTargetPaketEnd(idx, p1.Size);
                 if (next - idx - p1.Size < 4) { ++idx; continue; }
                 if (next - idx - p1.Size > 64) { ++idx; continue; }
                 // A reply that ends exactly at the buffered bytes is complete.

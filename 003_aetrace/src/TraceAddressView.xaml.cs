@@ -40,9 +40,9 @@ namespace aetrace
 				// The view makes its rows before it has a DB.
 				if (null == _db) return;
 				// Each search target reloads its selection list from the new DB.
-				foreach(var ww in searchTargetItems)
+				foreach(var item in searchTargetItems)
 				{
-					ww.Update(_db);
+					item.Update(_db);
 				}
 				// The selection list raises no change notice, so the list box reads it again.
 				BindingOperations.GetBindingExpression(ddlSelectionVal1, ItemsControl.ItemsSourceProperty)?.UpdateTarget();

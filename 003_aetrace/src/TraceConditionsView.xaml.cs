@@ -45,9 +45,9 @@ namespace aetrace
 			{
 				_db = value;
 				if (null == _db) return;
-				foreach (var ww in searchTargetItems)
+				foreach (var item in searchTargetItems)
 				{
-					ww.Update(_db);
+					item.Update(_db);
 				}
 				// 選択リストは通知しないので読み直す
 				BindingOperations.GetBindingExpression(ddlSelectionVal1, ItemsControl.ItemsSourceProperty)?.UpdateTarget();
